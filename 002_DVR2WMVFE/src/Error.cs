@@ -1,0 +1,66 @@
+using System;
+using System.IO;
+
+namespace DVR2WMVFE
+{
+	/// <summary>
+	/// Summary description for Error.
+	/// </summary>
+	public class Error
+	{
+		/// <summary>
+		/// Builds a new COM converter only to turn the HRESULT into a message.
+		/// </summary>
+		public static string GetErrorString(System.Runtime.InteropServices.COMException e)
+		{
+			dvr2wmv.CCDvr2WMVClass m_dvr2wmvClass = new dvr2wmv.CCDvr2WMVClass();
+			return m_dvr2wmvClass.GetErrorString(e.ErrorCode);
+		}
+
+		public class Logging
+		{
+			/// <summary>
+			/// Both paths are fixed when the class first initialises, so a later change to
+			/// ProgramLocation is not picked up. If the key is missing, the path becomes
+			/// "\DVR2WMV_Log.txt".
+			/// </summary>
+			private static string logFile = Reg.ProgramLocation + "\\DVR2WMV_Log.txt";
+			private static string gdiLogFile = Reg.ProgramLocation + "\\DVR2WMV_GDI_Error_Log.txt";
+
+			public static void WriteLine(string text)
+			{
+				// Opens and closes the file on every call, so each line is flushed straight away.
+				StreamWriter sw = File.AppendText(logFile);
+				sw.WriteLine(text);
+				sw.Close();
+			}
+
+			public static void WriteTime()
+			{
+				StreamWriter sw = File.AppendText(logFile);
+				sw.WriteLine(DateTime.Now);
+				sw.Close();
+			}
+
+			public static void WriteLineIfLoggingEnabled(string text)
+			{
+				if (Reg.LogEnabled)
+				{
+					StreamWriter sw = File.AppendText(logFile);
+					sw.WriteLine(text);
+					sw.Close();
+				}
+			}
+
+			public static void WriteLineIfGDILoggingEnabled(string text)
+			{
+				if (Reg.GDILogEnabled)
+				{
+					StreamWriter sw = File.AppendText(gdiLogFile);
+					sw.WriteLine(text);
+					sw.Close();
+				}
+			}
+		}
+	}
+}
