@@ -135,8 +135,8 @@ namespace DVR2WMVFE
 			Error.Logging.WriteLineIfLoggingEnabled("Started checking if file is finished"); 
 
 			checkFinished.AutoReset = true;
-			// This adds another handler each time a file starts, so the handler count grows with
-			// every queued file.
+			// The handler is taken off before it is added, so it runs once a tick for every file.
+			checkFinished.Elapsed -= new ElapsedEventHandler(CheckForFinished);
 			checkFinished.Elapsed += new ElapsedEventHandler(CheckForFinished);
 			checkFinished.Enabled = true;
 		}
@@ -215,8 +215,6 @@ namespace DVR2WMVFE
 			secondPass = false;
 
 			checkFinished.Stop();
-			// Close disposes the shared timer, which later files keep using.
-			checkFinished.Close();
 
 			GC.Collect();
 		}
@@ -324,8 +322,8 @@ namespace DVR2WMVFE
 			public static void SetDestFile()
 			{
 				string temp = Conversion.currentFile;
-				int index = temp.LastIndexOf("\\") + 1;
-				// Keeps the directory, including the trailing backslash.
+				int index = temp.LastIndexOf(Path.DirectorySeparatorChar) + 1;
+				// Keeps the directory, including the trailing separator.
 				string file = temp.Remove(index, (temp.Length - index));
 				string destFile = file;
 

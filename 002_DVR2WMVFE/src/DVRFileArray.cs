@@ -96,7 +96,7 @@ namespace DVR2WMVFE
 				FileInfo[] fileArray = directory.GetFiles("*.dvr-ms");
 				for (; i<fileArray.Length; i++, index++)
 				{
-					string file = folder + "\\" + fileArray.GetValue(i);
+					string file = folder + "\\" + fileArray[i].Name;
 					try
 					{
 						dvr2wmv.CCDvr2WMVClass dvrDetails = new dvr2wmv.CCDvr2WMVClass();

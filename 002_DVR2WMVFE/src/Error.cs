@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Runtime.CompilerServices;
 
 namespace DVR2WMVFE
 {
@@ -27,6 +28,8 @@ namespace DVR2WMVFE
 			private static string logFile = Reg.ProgramLocation + "\\DVR2WMV_Log.txt";
 			private static string gdiLogFile = Reg.ProgramLocation + "\\DVR2WMV_GDI_Error_Log.txt";
 
+			// One writer at a time: the conversion and the caption threads log at once.
+			[MethodImpl(MethodImplOptions.Synchronized)]
 			public static void WriteLine(string text)
 			{
 				// Opens and closes the file on every call, so each line is flushed straight away.
@@ -35,6 +38,7 @@ namespace DVR2WMVFE
 				sw.Close();
 			}
 
+			[MethodImpl(MethodImplOptions.Synchronized)]
 			public static void WriteTime()
 			{
 				StreamWriter sw = File.AppendText(logFile);
@@ -42,6 +46,7 @@ namespace DVR2WMVFE
 				sw.Close();
 			}
 
+			[MethodImpl(MethodImplOptions.Synchronized)]
 			public static void WriteLineIfLoggingEnabled(string text)
 			{
 				if (Reg.LogEnabled)

@@ -80,8 +80,8 @@ namespace DVR2WMVFE
 
 		public static string GetProgramPath(string pathToEXE)
 		{
-			// Throws if the path has no backslash, because Remove gets a negative index.
-			int index = pathToEXE.LastIndexOf("\\");
+			// Keeps the text before the last directory separator; the path must have one.
+			int index = pathToEXE.LastIndexOf(Path.DirectorySeparatorChar);
 			pathToEXE = pathToEXE.Remove(index, (pathToEXE.Length - index));
 			return pathToEXE + "\\";
 		}

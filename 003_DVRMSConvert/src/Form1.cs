@@ -808,6 +808,7 @@ namespace DVRMSConvert
 				// On cancel, all timers stop so the labels and the list freeze at their last
 				// values.
 				Conversion.Stop();
+				conversionStatus = 0;
 				button1.Text = "Start";
 				elapsedTimer.Stop();
 				theTimer.Stop();
@@ -878,6 +879,7 @@ namespace DVRMSConvert
 			// happens.
 			if(Conversion.Finished)
 			{
+				conversionStatus = 0;
 				button1.Text = "Start";
 				elapsedTimer.Stop();
 				theTimer.Stop();
@@ -971,10 +973,10 @@ namespace DVRMSConvert
 		private static string GetProgramLocation()
 		{
 			string progLocation = Application.ExecutablePath;
-			// The part after the last backslash is removed, so "C:\App\conv.exe" becomes "C:\App".
-			// The result has no trailing backslash, which is why the profile paths below add "\\"
-			// themselves.
-			int nLastSlashIndex = progLocation.LastIndexOf("\\");
+			// The part after the last directory separator is removed, so "C:\App\conv.exe" becomes
+			// "C:\App". The result has no trailing separator, which is why the profile paths below
+			// add "\\" themselves.
+			int nLastSlashIndex = progLocation.LastIndexOf(Path.DirectorySeparatorChar);
 			progLocation = progLocation.Remove(nLastSlashIndex, progLocation.Length - nLastSlashIndex);
 			
 			return progLocation;
