@@ -215,6 +215,8 @@ namespace DVR2WMVFE
 			secondPass = false;
 
 			checkFinished.Stop();
+			// Close only stops the shared timer; WaitForFinished enables it again for the next file.
+			checkFinished.Close();
 
 			GC.Collect();
 		}
