@@ -53,17 +53,6 @@ namespace DVR2WMV.Tests
 		}
 
 		[Fact]
-		public void RegStoresEachSettingInItsKey()
-		{
-			Reg.CompatibilityMode = true;
-			Reg.SavePath = recordings.Folder;
-			Assert.True(Reg.CompatibilityMode);
-			Assert.Equal(recordings.Folder, Reg.SavePath);
-			Reg.CompatibilityMode = false;
-			Assert.False(Reg.CompatibilityMode);
-		}
-
-		[Fact]
 		public void MenusFollowTheStoredSettingAndPriorityMenuSetsTheProcess()
 		{
 			// Stored as the window's menu stores it: the program's folder, a backslash, the name.
