@@ -19,11 +19,9 @@ namespace DirPicker
 			get {return dialog.SelectedPath;}
 		}
 
-		public DialogResult ShowDialog()
+		public void ShowDialog()
 		{
-			DialogResult result = dialog.ShowDialog();
-			CancelClicked = (result != DialogResult.OK);
-			return result;
+			CancelClicked = (dialog.ShowDialog() != DialogResult.OK);
 		}
 	}
 }
