@@ -34,7 +34,7 @@ namespace dvr2wmv
 		private int videoBitrate, audioBitrate, width, height;
 		private string passLog;
 		private Process encoder;
-		private bool finished = false, failed = false, stopped = false, endRead = false;
+		private bool finished = false, failed = false, stopped = false, endRead = false, firstPassEnded = false;
 
 		public string Title
 		{
@@ -60,9 +60,9 @@ namespace dvr2wmv
 		}
 
 		/// <summary>
-		/// Position of the running pass in 100-nanosecond units. Once the last pass has ended it
-		/// reads the whole duration, and IsFinished turns 1 only after that has been read, so a
-		/// caller that polls both sees the end of its progress.
+		/// Position of the running pass in 100-nanosecond units. Once a pass has ended it reads
+		/// the whole duration, and IsFinished turns 1 only after that has been read, so a caller
+		/// that polls both sees the end of each pass's progress.
 		/// </summary>
 		public long CurrentPosition
 		{
@@ -73,13 +73,28 @@ namespace dvr2wmv
 			}
 		}
 
+		/// <summary>
+		/// 1 once the end of a pass has been read. The first of two passes reads 1 only once: that
+		/// read starts the second pass from position 0, and it reads 0 again until that ends.
+		/// </summary>
 		public int IsFinished
 		{
 			get
 			{
 				if (failed)
 					throw Error(EncodeFailed);
-				return (finished && endRead) ? 1 : 0;
+				if (!finished || !endRead)
+					return 0;
+				lock (this)
+				{
+					if (firstPassEnded)
+					{
+						finished = endRead = firstPassEnded = false;
+						currentPosition = 0;
+						Monitor.Pulse(this);
+					}
+				}
+				return 1;
 			}
 		}
 
@@ -165,7 +180,7 @@ namespace dvr2wmv
 		/// </summary>
 		public void StartConversion()
 		{
-			finished = failed = stopped = endRead = false;
+			finished = failed = stopped = endRead = firstPassEnded = false;
 			currentPosition = 0;
 			Thread encode = new Thread(new ThreadStart(Encode));
 			encode.IsBackground = true;
@@ -179,6 +194,7 @@ namespace dvr2wmv
 				stopped = true;
 				if (encoder != null && !encoder.HasExited)
 					encoder.Kill();
+				Monitor.Pulse(this);
 			}
 		}
 
@@ -236,6 +252,17 @@ namespace dvr2wmv
 				}
 				encoder.WaitForExit();
 				failed = encoder.ExitCode != 0 && !stopped;
+				// The second pass waits until IsFinished has reported the end of the first.
+				lock (this)
+				{
+					if (pass < passes && !failed && !stopped)
+					{
+						currentPosition = duration;
+						finished = firstPassEnded = true;
+						while (firstPassEnded && !stopped)
+							Monitor.Wait(this);
+					}
+				}
 			}
 			File.Delete(passLog + "-0.log");
 			if (!stopped && !failed)

@@ -73,7 +73,7 @@ namespace DVR2WMV.Tests
 
 			Assert.Contains("Your request to force 2-pass encoding has been unsuccessful", vbr);
 			Assert.DoesNotContain("unsuccessful", cbr);
-			Assert.Contains("Second Pass", cbr);
+			Assert.Matches(@"Second Pass\s+\.+25%\.+50%\.+75%\.+100%", cbr);
 			Assert.True(File.Exists(Path.Combine(recordings.Folder, "cbr.wmv")));
 		}
 

@@ -224,7 +224,7 @@ namespace dvr2wmv_cmd
 					{
 				
 						endPos = (converter.CurrentPosition * 60) / converter.Duration;
-						for(;currentPos < endPos; currentPos++)
+						for(;currentPos <= endPos; currentPos++)
 						{
 							if(currentPos == 15 || currentPos == 30 || currentPos == 45 || currentPos == 60)
 							{
