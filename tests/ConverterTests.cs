@@ -70,10 +70,12 @@ namespace DVR2WMV.Tests
 
 			string vbr = Run(source, Path.Combine(recordings.Folder, "vbr.wmv"), "/twopass");
 			string cbr = Run(source, Path.Combine(recordings.Folder, "cbr.wmv"), "/twopass", "/profile", "cbrNTSC.prx");
+			string inline = Run(source, Path.Combine(recordings.Folder, "inline.wmv"), "/twopass", "/profile/cbrNTSC.prx");
 
 			Assert.Contains("Your request to force 2-pass encoding has been unsuccessful", vbr);
 			Assert.DoesNotContain("unsuccessful", cbr);
 			Assert.Matches(@"Second Pass\s+\.+25%\.+50%\.+75%\.+100%", cbr);
+			Assert.DoesNotContain("unsuccessful", inline);
 			Assert.True(File.Exists(Path.Combine(recordings.Folder, "cbr.wmv")));
 		}
 
@@ -81,7 +83,7 @@ namespace DVR2WMV.Tests
 		public void FolderFiltersByTitleEditAndAge()
 		{
 			recordings.Make("a.dvr-ms", "The News", "Evening", "Cut with DVREdit");
-			recordings.Make("b.dvr-ms", "Nature Hour", "Birds", "Cut with DVREdit");
+			recordings.Make("b.dvr-ms", "Nature Hour", "Birds", "DVREdit cut");
 			string old = recordings.Make("c.dvr-ms", "Late NEWS", "Night", "plain");
 			File.SetLastWriteTime(old, DateTime.Now.AddDays(-5));
 			string dest = Path.Combine(recordings.Folder, "out");

@@ -18,8 +18,9 @@ namespace dvr2wmv_cmd
 	{
 	Params = new StringDictionary();
 	// Split with a count of 3 yields 1 part for a bare value, 2 for "/name" and 3 for
-	// "/name/value" or "//name/value".
-	Regex Splitter = new Regex(@"^/{1,2}",RegexOptions.IgnoreCase|RegexOptions.Compiled);
+	// "/name/value" or "//name/value": the slash after the name splits too, one in a bare value
+	// does not.
+	Regex Splitter = new Regex(@"^/{1,2}|(?<=^/{1,2}[^/]+)/",RegexOptions.IgnoreCase|RegexOptions.Compiled);
 
 	// Strips one optional leading and trailing quote, so "'abc'" becomes abc; the quotes need not
 	// match.

@@ -380,9 +380,8 @@ namespace dvr2wmv_cmd
 				else if(onlyEdited && titleSearch != null)
 				{
 					tempFile.SourceFile = file.FullName;
-					// The title match is case-insensitive and accepts position 0, but the marker
-					// test uses > 0, so a description starting with "dvredit" is not counted.
-					if(tempFile.Title.ToLower().IndexOf(titleSearch.ToLower()) >= 0 && tempFile.SubTitleDescription.ToLower().IndexOf("dvredit") > 0)
+					// The title match and the marker test are case-insensitive and accept position 0.
+					if(tempFile.Title.ToLower().IndexOf(titleSearch.ToLower()) >= 0 && tempFile.SubTitleDescription.ToLower().IndexOf("dvredit") >= 0)
 					{
 						files.Add(file);
 					}
@@ -390,7 +389,7 @@ namespace dvr2wmv_cmd
 				else if(onlyEdited && titleSearch == null)
 				{
 					tempFile.SourceFile = file.FullName;
-					if(tempFile.SubTitleDescription.ToLower().IndexOf("dvredit") > 0)
+					if(tempFile.SubTitleDescription.ToLower().IndexOf("dvredit") >= 0)
 					{
 						files.Add(file);
 					}
