@@ -162,12 +162,66 @@ namespace DVR2WMV.Tests
 		}
 
 		[Fact]
+		public void ListEmptiedWhileConvertingTakesDropsAndDeletesOnlyConvertedFiles()
+		{
+			string news = recordings.Make("news.dvr-ms", "The News", "Evening Edition", "", 60);
+			string nature = recordings.Make("nature.dvr-ms", "Nature Hour", "Birds", "");
+			Reg.DeleteFile = true;
+			DVRMSConvert.Form1 window = WindowWithQueue(news, nature);
+			ListBox list = (ListBox)Field(window, typeof(DVRMSConvert.Form1), "listBox1");
+
+			list.SetSelected(0, true);
+			list.SetSelected(1, true);
+			Call(window, typeof(DVRMSConvert.Form1), "deleteButton_Click", null, EventArgs.Empty);
+			DataObject drop = new DataObject(DataFormats.FileDrop, new string[] {Path.Combine(recordings.Folder, "notes.txt")});
+			Call(window, typeof(DVRMSConvert.Form1), "listBox1_DragDrop", null, new DragEventArgs(drop, 0, 0, 0, DragDropEffects.All, DragDropEffects.All));
+			Assert.Empty(list.Items);
+			drop = new DataObject(DataFormats.FileDrop, new string[] {nature});
+			Call(window, typeof(DVRMSConvert.Form1), "listBox1_DragDrop", null, new DragEventArgs(drop, 0, 0, 0, DragDropEffects.All, DragDropEffects.All));
+
+			for (int i = 0; i < 600 && list.Items.Count > 0; i++)
+			{
+				Application.DoEvents();
+				Thread.Sleep(100);
+			}
+			Assert.Equal("Nature Hour - Birds", Recordings.Title(Path.Combine(recordings.Folder, "nature.wmv")));
+			Assert.False(File.Exists(news) || File.Exists(nature));
+			window.Dispose();
+		}
+
+		private static void ReadSettingsWithoutTheKey()
+		{
+			Assert.False(Reg.LogEnabled);
+			Error.Logging.WriteLine("still logging");
+		}
+
+		[Fact]
+		public void LoggingWorksWithoutTheSettingsKey()
+		{
+			string registry = Environment.GetEnvironmentVariable("MONO_REGISTRY_PATH");
+			Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", Path.Combine(recordings.Folder, "registry"));
+			AppDomain domain = AppDomain.CreateDomain("no key", null, AppDomain.CurrentDomain.SetupInformation);
+			try
+			{
+				domain.DoCallBack(ReadSettingsWithoutTheKey);
+				Assert.Contains("The registry value logEnabled returned Null", File.ReadAllText("\\DVR2WMV_Log.txt"));
+				Assert.Contains("still logging", File.ReadAllText("\\DVR2WMV_Log.txt"));
+			}
+			finally
+			{
+				File.Delete("\\DVR2WMV_Log.txt");
+				AppDomain.Unload(domain);
+				Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", registry);
+			}
+		}
+
+		[Fact]
 		public void StoredOptionsReachTheNextConversion()
 		{
-			string news = recordings.Make("news.dvr-ms", "The News", "Evening Edition", "");
+			string news = recordings.Make("news.dvr-ms", "The News", "Early/Late", "");
 			string output = Path.Combine(recordings.Folder, "out");
 			Directory.CreateDirectory(output);
-			File.WriteAllText(Path.Combine(output, "The News - Evening Edition.wmv"), "");
+			File.WriteAllText(Path.Combine(output, "The News - Early_Late.wmv"), "");
 			Reg.SavePath = output + "\\";
 			Reg.WriteTitleFileName = true;
 			Reg.WriteCC = true;
@@ -182,8 +236,8 @@ namespace DVR2WMV.Tests
 			Reg.LogEnabled = false;
 			Reg.VideoDecoder = "";
 
-			Assert.Equal("The News - Evening Edition", Recordings.Title(Path.Combine(output, "The News - Evening Edition2.wmv")));
-			Assert.True(File.Exists(Path.Combine(output, "The News - Evening Edition2.smi")));
+			Assert.Equal("The News - Early/Late", Recordings.Title(Path.Combine(output, "The News - Early_Late2.wmv")));
+			Assert.True(File.Exists(Path.Combine(output, "The News - Early_Late2.smi")));
 			Assert.False(File.Exists(news));
 			string log = Log().Substring(logged);
 			Assert.Contains("First pass finished", log);

@@ -135,8 +135,7 @@ namespace DVR2WMVFE
 			Error.Logging.WriteLineIfLoggingEnabled("Started checking if file is finished"); 
 
 			checkFinished.AutoReset = true;
-			// The handler is taken off before it is added, so it runs once a tick for every file.
-			checkFinished.Elapsed -= new ElapsedEventHandler(CheckForFinished);
+			// FinishFile gives each file a new timer, so the handler runs once a tick.
 			checkFinished.Elapsed += new ElapsedEventHandler(CheckForFinished);
 			checkFinished.Enabled = true;
 		}
@@ -215,8 +214,9 @@ namespace DVR2WMVFE
 			secondPass = false;
 
 			checkFinished.Stop();
-			// Close only stops the shared timer; WaitForFinished enables it again for the next file.
+			// Close disposes the timer, so the next file gets a new one.
 			checkFinished.Close();
+			checkFinished = new System.Timers.Timer(1000);
 
 			GC.Collect();
 		}
@@ -227,9 +227,9 @@ namespace DVR2WMVFE
 			{
 				try
 				{
-					// Deletes item 0 and not currentFile; the two are the same only while the
-					// queue is unchanged.
-					Operations.DeleteFile(filesToConvert[0].ToString());
+					// Deletes currentFile and not item 0, which the list may have removed or
+					// changed meanwhile.
+					Operations.DeleteFile(currentFile);
 					Error.Logging.WriteLineIfLoggingEnabled(currentFile + " Has been deleted");
 				}
 				catch (Exception)
@@ -239,7 +239,7 @@ namespace DVR2WMVFE
 				}
 			}
 
-			filesToConvert.RemoveAt(0); 
+			filesToConvert.Remove(currentFile); 
 		}
 
 		public class Decoder
@@ -252,6 +252,7 @@ namespace DVR2WMVFE
 				// Returns the decoder lists as COM arrays, which are cast to object[] by the
 				// properties below.
 				conversionClass.EnumerateDecoders(ref video, ref audio);
+				conversionClass.Dispose();
 			}
 	
 			public static object[] VideoDecoders
@@ -344,8 +345,10 @@ namespace DVR2WMVFE
 					{
 						name = Conversion.conversionClass.Title + ".wmv";
 					}
-					// Colons are not allowed in Windows file names.
+					// Colons are not allowed in Windows file names, nor are \ / * ? " < > |.
 					name = name.Replace(":", ";");
+					foreach (char c in "\\/*?\"<>|")
+						name = name.Replace(c, '_');
 					// Avoids overwriting by changing the last digit before ".wmv". "Show.wmv"
 					// becomes "Show2.wmv" and then "Show3.wmv". A trailing 9 becomes 10, and that
 					// repeats as "Show110.wmv".

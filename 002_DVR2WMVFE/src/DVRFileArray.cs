@@ -76,7 +76,7 @@ namespace DVR2WMVFE
 			}
 			// The first pass only counts files so the two-dimensional array can be sized before it
 			// is filled. If a folder changes between the passes, the count no longer matches the
-			// files.
+			// files, and a file added meanwhile is left out once the array is full.
 			int a = 0;
 			foreach (string folder in watchedFolders)
 			{
@@ -94,7 +94,7 @@ namespace DVR2WMVFE
 				int i = 0;
 				DirectoryInfo directory = new DirectoryInfo(folder);
 				FileInfo[] fileArray = directory.GetFiles("*.dvr-ms");
-				for (; i<fileArray.Length; i++, index++)
+				for (; i<fileArray.Length && index<a; i++, index++)
 				{
 					string file = folder + "\\" + fileArray[i].Name;
 					try

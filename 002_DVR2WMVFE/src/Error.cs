@@ -23,10 +23,17 @@ namespace DVR2WMVFE
 			/// <summary>
 			/// Both paths are fixed when the class first initialises, so a later change to
 			/// ProgramLocation is not picked up. If the key is missing, the path becomes
-			/// "\DVR2WMV_Log.txt".
+			/// "\DVR2WMV_Log.txt"; Reg logs that through this class while it initialises, so the
+			/// paths hold that value before Reg is read.
 			/// </summary>
-			private static string logFile = Reg.ProgramLocation + "\\DVR2WMV_Log.txt";
-			private static string gdiLogFile = Reg.ProgramLocation + "\\DVR2WMV_GDI_Error_Log.txt";
+			private static string logFile = "\\DVR2WMV_Log.txt";
+			private static string gdiLogFile = "\\DVR2WMV_GDI_Error_Log.txt";
+
+			static Logging()
+			{
+				logFile = Reg.ProgramLocation + "\\DVR2WMV_Log.txt";
+				gdiLogFile = Reg.ProgramLocation + "\\DVR2WMV_GDI_Error_Log.txt";
+			}
 
 			// One writer at a time: the conversion and the caption threads log at once.
 			[MethodImpl(MethodImplOptions.Synchronized)]

@@ -301,6 +301,7 @@ namespace DVR2WMVFE
 					// The cast throws for a value that is not a string, and the catch below turns
 					// that into null.
 					temp = (string)k.GetValue(dword);
+					k.Close();
 				}
 				else
 				{

@@ -784,8 +784,8 @@ namespace DVRMSConvert
 				listBox1.SetSelected(i, false);
 
 			// conversionStatus 0 means idle and 1 means converting. While converting, index 0 is
-			// reselected after the selection is cleared.
-			if(conversionStatus == 1)
+			// reselected after the selection is cleared, when the list has one.
+			if(conversionStatus == 1 && listBox1.Items.Count > 0)
 				listBox1.SelectedIndex = 0;
 		}
 
@@ -916,7 +916,7 @@ namespace DVRMSConvert
 			progressBar1.Value = (int)(Conversion.CurrentPosition / 10000000.0);
 			}
 			catch(Exception ){
-				if((int)Conversion.CurrentPosition > progressBar1.Maximum)
+				if((int)(Conversion.CurrentPosition / 10000000.0) > progressBar1.Maximum)
 				progressBar1.Value = progressBar1.Maximum;
 			}
 			// PerformStep adds Step (1) on top of the value just set, and never goes past Maximum.
