@@ -15,20 +15,20 @@ namespace DVRMSConvert
 	/// </summary>
 	public class Form1 : System.Windows.Forms.Form
 	{
-		private System.Windows.Forms.Button button1;
-		private System.Windows.Forms.Label label1;
+		private System.Windows.Forms.Button startButton;
+		private System.Windows.Forms.Label filesCaption;
 		private System.Windows.Forms.ProgressBar progressBar1;
 		private System.Windows.Forms.Button dvrBrowseButton;
 		private System.Windows.Forms.OpenFileDialog openFileDialog1;
 		private System.Windows.Forms.Label elapsedTimeLabel;
-		private System.Windows.Forms.Label label4;
-		private System.Windows.Forms.Label label5;
+		private System.Windows.Forms.Label elapsedTimeCaption;
+		private System.Windows.Forms.Label convertedCaption;
 		private System.Windows.Forms.Label convertedLabel;
-		private System.Windows.Forms.Label label7;
+		private System.Windows.Forms.Label fileLengthCaption;
 		private System.Windows.Forms.Label fileLengthLabel;
 
 		private System.Windows.Forms.MainMenu mainMenu1;
-		private System.Windows.Forms.MenuItem menuItem4;
+		private System.Windows.Forms.MenuItem menuPriority;
 		private System.Windows.Forms.MenuItem menuExit;
 		private System.Windows.Forms.MenuItem menuPriorityHighest;
 		private System.Windows.Forms.MenuItem menuPriorityAboveNormal;
@@ -36,8 +36,8 @@ namespace DVRMSConvert
 		private System.Windows.Forms.MenuItem menuPriorityBelowNormal;
 		private System.Windows.Forms.MenuItem menuPriorityLowest;
 		private System.Windows.Forms.MenuItem menuAbout;
-		private System.Windows.Forms.Timer myTimer = new Timer();
-		private System.Windows.Forms.Timer theTimer = new Timer();
+		private System.Windows.Forms.Timer statusTimer = new Timer();
+		private System.Windows.Forms.Timer progressTimer = new Timer();
 		private System.Windows.Forms.Timer elapsedTimer = new Timer();
 		private System.Windows.Forms.Timer tryDuration = new Timer();
 		private System.Windows.Forms.Timer tryStartConversion = new Timer();
@@ -45,7 +45,7 @@ namespace DVRMSConvert
 		private System.Windows.Forms.MenuItem menuOptions;
 		private System.Windows.Forms.MenuItem menuHelp;
 		private System.Windows.Forms.MenuItem menuLoad;
-		private System.Windows.Forms.MenuItem menuItem1;
+		private System.Windows.Forms.MenuItem menuFileSeparator;
 		private System.Windows.Forms.OpenFileDialog openPRXDialog;
 		private System.Windows.Forms.ListBox listBox1;
 		private int elapsedSeconds = 0;
@@ -75,7 +75,7 @@ namespace DVRMSConvert
 		private System.Windows.Forms.MenuItem menuHighCBR;
 		private System.Windows.Forms.MenuItem menuMedCBR;
 		private System.Windows.Forms.MenuItem menuLowCBR;
-		private System.Windows.Forms.MenuItem menuItem2;
+		private System.Windows.Forms.MenuItem menuQualitySeparator;
 		
 		private System.Windows.Forms.MenuItem saveCCMenu;
 		private System.Windows.Forms.MenuItem saveCCYes;
@@ -97,9 +97,9 @@ namespace DVRMSConvert
 		private System.Windows.Forms.MenuItem enableLogMenu;
 		private System.Windows.Forms.MenuItem enableLogYes;
 		private System.Windows.Forms.MenuItem enableLogNo;
-		private System.Windows.Forms.MenuItem menuItem3;
-		private System.Windows.Forms.MenuItem menuItem5;
-		private System.Windows.Forms.MenuItem menuItem6;
+		private System.Windows.Forms.MenuItem menuPreferredDecoder;
+		private System.Windows.Forms.MenuItem menuVideoDecoder;
+		private System.Windows.Forms.MenuItem menuAudioDecoder;
 		private System.ComponentModel.Container components = null;
 
 		public Form1()
@@ -123,7 +123,7 @@ namespace DVRMSConvert
 			SetCompatibilityMode();
 			SetErrorLogChecked();
 			elapsedTimer.Tick += new System.EventHandler(elapsedTimer_Tick);
-			myTimer.Tick +=new EventHandler(myTimerTick);
+			statusTimer.Tick +=new EventHandler(statusTimer_Tick);
 
 			programLocation = GetProgramLocation();
 		}
@@ -150,22 +150,22 @@ namespace DVRMSConvert
 		/// </summary>
 		private void InitializeComponent()
 		{
-			this.button1 = new System.Windows.Forms.Button();
-			this.label1 = new System.Windows.Forms.Label();
+			this.startButton = new System.Windows.Forms.Button();
+			this.filesCaption = new System.Windows.Forms.Label();
 			this.progressBar1 = new System.Windows.Forms.ProgressBar();
 			this.progressLabel = new System.Windows.Forms.Label();
 			this.dvrBrowseButton = new System.Windows.Forms.Button();
 			this.openFileDialog1 = new System.Windows.Forms.OpenFileDialog();
 			this.elapsedTimeLabel = new System.Windows.Forms.Label();
-			this.label4 = new System.Windows.Forms.Label();
-			this.label5 = new System.Windows.Forms.Label();
+			this.elapsedTimeCaption = new System.Windows.Forms.Label();
+			this.convertedCaption = new System.Windows.Forms.Label();
 			this.convertedLabel = new System.Windows.Forms.Label();
-			this.label7 = new System.Windows.Forms.Label();
+			this.fileLengthCaption = new System.Windows.Forms.Label();
 			this.fileLengthLabel = new System.Windows.Forms.Label();
 			this.mainMenu1 = new System.Windows.Forms.MainMenu();
 			this.menuFile = new System.Windows.Forms.MenuItem();
 			this.menuLoad = new System.Windows.Forms.MenuItem();
-			this.menuItem1 = new System.Windows.Forms.MenuItem();
+			this.menuFileSeparator = new System.Windows.Forms.MenuItem();
 			this.menuExit = new System.Windows.Forms.MenuItem();
 			this.menuOptions = new System.Windows.Forms.MenuItem();
 			this.menuEncodingQuality = new System.Windows.Forms.MenuItem();
@@ -175,7 +175,7 @@ namespace DVRMSConvert
 			this.menuHighCBR = new System.Windows.Forms.MenuItem();
 			this.menuMedCBR = new System.Windows.Forms.MenuItem();
 			this.menuLowCBR = new System.Windows.Forms.MenuItem();
-			this.menuItem2 = new System.Windows.Forms.MenuItem();
+			this.menuQualitySeparator = new System.Windows.Forms.MenuItem();
 			this.menuChoosePRXFile = new System.Windows.Forms.MenuItem();
 			this.twoPassFileMenu = new System.Windows.Forms.MenuItem();
 			this.twoPassFileYes = new System.Windows.Forms.MenuItem();
@@ -186,7 +186,7 @@ namespace DVRMSConvert
 			this.compatibilityModeMenu = new System.Windows.Forms.MenuItem();
 			this.compatibilityModeYes = new System.Windows.Forms.MenuItem();
 			this.compatibilityModeNo = new System.Windows.Forms.MenuItem();
-			this.menuItem4 = new System.Windows.Forms.MenuItem();
+			this.menuPriority = new System.Windows.Forms.MenuItem();
 			this.menuPriorityHighest = new System.Windows.Forms.MenuItem();
 			this.menuPriorityAboveNormal = new System.Windows.Forms.MenuItem();
 			this.menuPriorityNormal = new System.Windows.Forms.MenuItem();
@@ -205,9 +205,9 @@ namespace DVRMSConvert
 			this.enableLogYes = new System.Windows.Forms.MenuItem();
 			this.enableLogNo = new System.Windows.Forms.MenuItem();
 			this.outputDirectory = new System.Windows.Forms.MenuItem();
-			this.menuItem3 = new System.Windows.Forms.MenuItem();
-			this.menuItem5 = new System.Windows.Forms.MenuItem();
-			this.menuItem6 = new System.Windows.Forms.MenuItem();
+			this.menuPreferredDecoder = new System.Windows.Forms.MenuItem();
+			this.menuVideoDecoder = new System.Windows.Forms.MenuItem();
+			this.menuAudioDecoder = new System.Windows.Forms.MenuItem();
 			this.menuHelp = new System.Windows.Forms.MenuItem();
 			this.menuAbout = new System.Windows.Forms.MenuItem();
 			this.openPRXDialog = new System.Windows.Forms.OpenFileDialog();
@@ -218,22 +218,22 @@ namespace DVRMSConvert
 			this.deleteButton = new System.Windows.Forms.Button();
 			this.SuspendLayout();
 			// 
-			// button1
+			// startButton
 			// 
-			this.button1.Location = new System.Drawing.Point(272, 264);
-			this.button1.Name = "button1";
-			this.button1.Size = new System.Drawing.Size(120, 32);
-			this.button1.TabIndex = 0;
-			this.button1.Text = "Start";
-			this.button1.Click += new System.EventHandler(this.button1_Click);
+			this.startButton.Location = new System.Drawing.Point(272, 264);
+			this.startButton.Name = "startButton";
+			this.startButton.Size = new System.Drawing.Size(120, 32);
+			this.startButton.TabIndex = 0;
+			this.startButton.Text = "Start";
+			this.startButton.Click += new System.EventHandler(this.startButton_Click);
 			// 
-			// label1
+			// filesCaption
 			// 
-			this.label1.Location = new System.Drawing.Point(8, 16);
-			this.label1.Name = "label1";
-			this.label1.Size = new System.Drawing.Size(168, 16);
-			this.label1.TabIndex = 4;
-			this.label1.Text = "DVR-MS File(s)";
+			this.filesCaption.Location = new System.Drawing.Point(8, 16);
+			this.filesCaption.Name = "filesCaption";
+			this.filesCaption.Size = new System.Drawing.Size(168, 16);
+			this.filesCaption.TabIndex = 4;
+			this.filesCaption.Text = "DVR-MS File(s)";
 			// 
 			// progressBar1
 			// 
@@ -273,21 +273,21 @@ namespace DVRMSConvert
 			this.elapsedTimeLabel.Text = "0 : 00";
 			this.elapsedTimeLabel.TextAlign = System.Drawing.ContentAlignment.TopRight;
 			// 
-			// label4
+			// elapsedTimeCaption
 			// 
-			this.label4.Location = new System.Drawing.Point(512, 280);
-			this.label4.Name = "label4";
-			this.label4.Size = new System.Drawing.Size(80, 16);
-			this.label4.TabIndex = 11;
-			this.label4.Text = "Elapsed Time:";
+			this.elapsedTimeCaption.Location = new System.Drawing.Point(512, 280);
+			this.elapsedTimeCaption.Name = "elapsedTimeCaption";
+			this.elapsedTimeCaption.Size = new System.Drawing.Size(80, 16);
+			this.elapsedTimeCaption.TabIndex = 11;
+			this.elapsedTimeCaption.Text = "Elapsed Time:";
 			// 
-			// label5
+			// convertedCaption
 			// 
-			this.label5.Location = new System.Drawing.Point(8, 280);
-			this.label5.Name = "label5";
-			this.label5.Size = new System.Drawing.Size(80, 16);
-			this.label5.TabIndex = 13;
-			this.label5.Text = "Converted:";
+			this.convertedCaption.Location = new System.Drawing.Point(8, 280);
+			this.convertedCaption.Name = "convertedCaption";
+			this.convertedCaption.Size = new System.Drawing.Size(80, 16);
+			this.convertedCaption.TabIndex = 13;
+			this.convertedCaption.Text = "Converted:";
 			// 
 			// convertedLabel
 			// 
@@ -298,13 +298,13 @@ namespace DVRMSConvert
 			this.convertedLabel.Text = "0 : 00";
 			this.convertedLabel.TextAlign = System.Drawing.ContentAlignment.TopRight;
 			// 
-			// label7
+			// fileLengthCaption
 			// 
-			this.label7.Location = new System.Drawing.Point(8, 264);
-			this.label7.Name = "label7";
-			this.label7.Size = new System.Drawing.Size(80, 16);
-			this.label7.TabIndex = 15;
-			this.label7.Text = "File Length:";
+			this.fileLengthCaption.Location = new System.Drawing.Point(8, 264);
+			this.fileLengthCaption.Name = "fileLengthCaption";
+			this.fileLengthCaption.Size = new System.Drawing.Size(80, 16);
+			this.fileLengthCaption.TabIndex = 15;
+			this.fileLengthCaption.Text = "File Length:";
 			// 
 			// fileLengthLabel
 			// 
@@ -327,7 +327,7 @@ namespace DVRMSConvert
 			this.menuFile.Index = 0;
 			this.menuFile.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
 																					  this.menuLoad,
-																					  this.menuItem1,
+																					  this.menuFileSeparator,
 																					  this.menuExit});
 			this.menuFile.Shortcut = System.Windows.Forms.Shortcut.CtrlF;
 			this.menuFile.Text = "&File";
@@ -338,10 +338,10 @@ namespace DVRMSConvert
 			this.menuLoad.Text = "Add File(s)";
 			this.menuLoad.Click += new System.EventHandler(this.menuLoad_Click);
 			// 
-			// menuItem1
+			// menuFileSeparator
 			// 
-			this.menuItem1.Index = 1;
-			this.menuItem1.Text = "-";
+			this.menuFileSeparator.Index = 1;
+			this.menuFileSeparator.Text = "-";
 			// 
 			// menuExit
 			// 
@@ -354,10 +354,10 @@ namespace DVRMSConvert
 			this.menuOptions.Index = 1;
 			this.menuOptions.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
 																						 this.menuEncodingQuality,
-																						 this.menuItem3,
+																						 this.menuPreferredDecoder,
 																						 this.compatibilityModeMenu,
 																						 this.saveCCMenu,
-																						 this.menuItem4,
+																						 this.menuPriority,
 																						 this.titleFormatMenu,
 																						 this.reverseTitle,
 																						 this.deleteFileMenu,
@@ -376,7 +376,7 @@ namespace DVRMSConvert
 																								 this.menuHighCBR,
 																								 this.menuMedCBR,
 																								 this.menuLowCBR,
-																								 this.menuItem2,
+																								 this.menuQualitySeparator,
 																								 this.menuChoosePRXFile,
 																								 this.twoPassFileMenu});
 			this.menuEncodingQuality.Text = "Encoding Quality";
@@ -417,10 +417,10 @@ namespace DVRMSConvert
 			this.menuLowCBR.Text = "PocketPC CBR";
 			this.menuLowCBR.Click += new System.EventHandler(this.menuLowCBR_Click);
 			// 
-			// menuItem2
+			// menuQualitySeparator
 			// 
-			this.menuItem2.Index = 6;
-			this.menuItem2.Text = "-";
+			this.menuQualitySeparator.Index = 6;
+			this.menuQualitySeparator.Text = "-";
 			// 
 			// menuChoosePRXFile
 			// 
@@ -488,16 +488,16 @@ namespace DVRMSConvert
 			this.compatibilityModeNo.Text = "No";
 			this.compatibilityModeNo.Click += new System.EventHandler(this.compatibilityModeNo_Click);
 			// 
-			// menuItem4
+			// menuPriority
 			// 
-			this.menuItem4.Index = 4;
-			this.menuItem4.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
+			this.menuPriority.Index = 4;
+			this.menuPriority.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
 																					   this.menuPriorityHighest,
 																					   this.menuPriorityAboveNormal,
 																					   this.menuPriorityNormal,
 																					   this.menuPriorityBelowNormal,
 																					   this.menuPriorityLowest});
-			this.menuItem4.Text = "Priority";
+			this.menuPriority.Text = "Priority";
 			// 
 			// menuPriorityHighest
 			// 
@@ -615,25 +615,25 @@ namespace DVRMSConvert
 			this.outputDirectory.Text = "Choose Output Directory";
 			this.outputDirectory.Click += new System.EventHandler(this.outputDirectory_Click);
 			// 
-			// menuItem3
+			// menuPreferredDecoder
 			// 
-			this.menuItem3.Index = 1;
-			this.menuItem3.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
-																					   this.menuItem5,
-																					   this.menuItem6});
-			this.menuItem3.Text = "Choose Prefered Decoder";
+			this.menuPreferredDecoder.Index = 1;
+			this.menuPreferredDecoder.MenuItems.AddRange(new System.Windows.Forms.MenuItem[] {
+																					   this.menuVideoDecoder,
+																					   this.menuAudioDecoder});
+			this.menuPreferredDecoder.Text = "Choose Prefered Decoder";
 			// 
-			// menuItem5
+			// menuVideoDecoder
 			// 
-			this.menuItem5.Index = 0;
-			this.menuItem5.Text = "Video";
-			this.menuItem5.Click += new System.EventHandler(this.menuItem5_Click);
+			this.menuVideoDecoder.Index = 0;
+			this.menuVideoDecoder.Text = "Video";
+			this.menuVideoDecoder.Click += new System.EventHandler(this.menuVideoDecoder_Click);
 			// 
-			// menuItem6
+			// menuAudioDecoder
 			// 
-			this.menuItem6.Index = 1;
-			this.menuItem6.Text = "Audio";
-			this.menuItem6.Click += new System.EventHandler(this.menuItem6_Click);
+			this.menuAudioDecoder.Index = 1;
+			this.menuAudioDecoder.Text = "Audio";
+			this.menuAudioDecoder.Click += new System.EventHandler(this.menuAudioDecoder_Click);
 			// 
 			// menuHelp
 			// 
@@ -699,17 +699,17 @@ namespace DVRMSConvert
 			this.Controls.AddRange(new System.Windows.Forms.Control[] {
 																		  this.deleteButton,
 																		  this.listBox1,
-																		  this.label7,
+																		  this.fileLengthCaption,
 																		  this.fileLengthLabel,
-																		  this.label5,
+																		  this.convertedCaption,
 																		  this.convertedLabel,
-																		  this.label4,
+																		  this.elapsedTimeCaption,
 																		  this.elapsedTimeLabel,
 																		  this.dvrBrowseButton,
 																		  this.progressBar1,
 																		  this.progressLabel,
-																		  this.label1,
-																		  this.button1});
+																		  this.filesCaption,
+																		  this.startButton});
 			this.Menu = this.mainMenu1;
 			this.Name = "Form1";
 			this.Text = "DVR 2 WMV Standalone";
@@ -789,7 +789,7 @@ namespace DVRMSConvert
 				listBox1.SelectedIndex = 0;
 		}
 
-		private void button1_Click(object sender, System.EventArgs e)
+		private void startButton_Click(object sender, System.EventArgs e)
 		{
 			// The same button starts or cancels, depending on conversionStatus.
 			if(conversionStatus == 0)
@@ -809,10 +809,10 @@ namespace DVRMSConvert
 				// values.
 				Conversion.Stop();
 				conversionStatus = 0;
-				button1.Text = "Start";
+				startButton.Text = "Start";
 				elapsedTimer.Stop();
-				theTimer.Stop();
-				myTimer.Stop();
+				progressTimer.Stop();
+				statusTimer.Stop();
 			}		
 		}	
 
@@ -843,7 +843,7 @@ namespace DVRMSConvert
 			}
 			// The button becomes Cancel and conversionStatus becomes 1 before the timers start, so
 			// the first tick sees the converting state.
-			button1.Text = "Cancel";
+			startButton.Text = "Cancel";
 			conversionStatus = 1;
 			StartElapsedTime();
 			CheckStatus();
@@ -854,11 +854,11 @@ namespace DVRMSConvert
 		{
 			
 			// The queue and the finished flag are polled every 3 seconds.
-			myTimer.Interval = 3000;
-			myTimer.Start();	
+			statusTimer.Interval = 3000;
+			statusTimer.Start();	
 		}
 		
-		private void myTimerTick(Object sender, EventArgs e)
+		private void statusTimer_Tick(Object sender, EventArgs e)
 		{
 			// i only advances when nothing is removed, because a removal shifts the next item down
 			// into slot i. Items that Conversion has dropped from its queue disappear from the
@@ -880,23 +880,23 @@ namespace DVRMSConvert
 			if(Conversion.Finished)
 			{
 				conversionStatus = 0;
-				button1.Text = "Start";
+				startButton.Text = "Start";
 				elapsedTimer.Stop();
-				theTimer.Stop();
-				myTimer.Stop();
+				progressTimer.Stop();
+				statusTimer.Stop();
 			}
 			
 		}
 		
 		private void StartProgressBar()
 		{
-			theTimer.Tick +=new EventHandler(theTimer_Tick);
+			progressTimer.Tick +=new EventHandler(progressTimer_Tick);
 			// The progress bar refreshes every 3 seconds, the same rate as the status poll.
-			theTimer.Interval = 3000;
-			theTimer.Start();
+			progressTimer.Interval = 3000;
+			progressTimer.Start();
 		}
 
-		private void theTimer_Tick(Object sender, EventArgs e)
+		private void progressTimer_Tick(Object sender, EventArgs e)
 		{
 			RunProgressBar();
 		}
@@ -1340,7 +1340,7 @@ namespace DVRMSConvert
 			SetErrorLogChecked();
 		}
 		#endregion
-		private void menuItem5_Click(object sender, System.EventArgs e)
+		private void menuVideoDecoder_Click(object sender, System.EventArgs e)
 		{
 			// The chooser opens without blocking, so the main window stays usable while it is
 			// open.
@@ -1348,7 +1348,7 @@ namespace DVRMSConvert
 			s.Show();
 		}
 
-		private void menuItem6_Click(object sender, System.EventArgs e)
+		private void menuAudioDecoder_Click(object sender, System.EventArgs e)
 		{
 			DVRConvert2002.AudioChooser s = new DVRConvert2002.AudioChooser();
 			s.Show();

@@ -109,7 +109,7 @@ namespace DVR2WMV.Tests
 			DVRMSConvert.Form1 window = new DVRMSConvert.Form1();
 			DataObject drop = new DataObject(DataFormats.FileDrop, files);
 			Call(window, typeof(DVRMSConvert.Form1), "listBox1_DragDrop", null, new DragEventArgs(drop, 0, 0, 0, DragDropEffects.All, DragDropEffects.All));
-			Call(window, typeof(DVRMSConvert.Form1), "button1_Click", null, EventArgs.Empty);
+			Call(window, typeof(DVRMSConvert.Form1), "startButton_Click", null, EventArgs.Empty);
 			return window;
 		}
 
@@ -121,7 +121,7 @@ namespace DVR2WMV.Tests
 			Reg.DeleteFile = true;
 			int logged = Log().Length;
 			DVRMSConvert.Form1 window = WindowWithQueue(news, nature);
-			Button start = (Button)Field(window, typeof(DVRMSConvert.Form1), "button1");
+			Button start = (Button)Field(window, typeof(DVRMSConvert.Form1), "startButton");
 			ListBox list = (ListBox)Field(window, typeof(DVRMSConvert.Form1), "listBox1");
 			Assert.Equal("Cancel", start.Text);
 
@@ -150,10 +150,10 @@ namespace DVR2WMV.Tests
 			DVRMSConvert.Form1 window = WindowWithQueue(news);
 			Thread.Sleep(1000);
 
-			Call(window, typeof(DVRMSConvert.Form1), "button1_Click", null, EventArgs.Empty);
+			Call(window, typeof(DVRMSConvert.Form1), "startButton_Click", null, EventArgs.Empty);
 			Thread.Sleep(3000);
 
-			Assert.Equal("Start", ((Button)Field(window, typeof(DVRMSConvert.Form1), "button1")).Text);
+			Assert.Equal("Start", ((Button)Field(window, typeof(DVRMSConvert.Form1), "startButton")).Text);
 			Assert.Equal(0, Field(window, typeof(DVRMSConvert.Form1), "conversionStatus"));
 			Assert.True(Conversion.FilesToConvert.Contains(news));
 			Assert.Empty(Process.GetProcessesByName("ffmpeg"));
