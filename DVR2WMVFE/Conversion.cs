@@ -327,12 +327,12 @@ namespace DVR2WMVFE
 				string temp = Conversion.currentFile;
 				int index = temp.LastIndexOf(Path.DirectorySeparatorChar) + 1;
 				// Keeps the directory, including the trailing separator.
-				string file = temp.Remove(index, (temp.Length - index));
-				string destFile = file;
+				string sourceFolder = temp.Remove(index, (temp.Length - index));
+				string destFolder = sourceFolder;
 
 				// SavePath is joined straight onto the name, so it has to end with a backslash.
 				if (Reg.SavePath != null && Reg.SavePath != "")
-				{destFile = Reg.SavePath;}
+				{destFolder = Reg.SavePath;}
 
 				if (Reg.WriteTitleFileName)
 				{
@@ -352,7 +352,7 @@ namespace DVR2WMVFE
 					// Avoids overwriting by changing the last digit before ".wmv". "Show.wmv"
 					// becomes "Show2.wmv" and then "Show3.wmv". A trailing 9 becomes 10, and that
 					// repeats as "Show110.wmv".
-					while(File.Exists(destFile+name))
+					while(File.Exists(destFolder+name))
 					{
 						int num = 1;
 						if (IsInt(name[name.LastIndexOf(".") - 1]))
@@ -363,13 +363,13 @@ namespace DVR2WMVFE
 						num++;
 						name = name.Insert(name.LastIndexOf("."), num.ToString());
 					}
-					temp = destFile + name;
+					temp = destFolder + name;
 				}
 				else
 				{
 					temp = Operations.GetNewName(temp, "wmv");
 					// Swaps the source directory for the save directory.
-					temp = temp.Replace(file, destFile);
+					temp = temp.Replace(sourceFolder, destFolder);
 				}
 				Conversion.currentDestFile = temp;
 				Conversion.conversionClass.DestFile = temp;

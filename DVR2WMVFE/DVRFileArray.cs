@@ -77,15 +77,15 @@ namespace DVR2WMVFE
 			// The first pass only counts files so the two-dimensional array can be sized before it
 			// is filled. If a folder changes between the passes, the count no longer matches the
 			// files, and a file added meanwhile is left out once the array is full.
-			int a = 0;
+			int fileCount = 0;
 			foreach (string folder in watchedFolders)
 			{
 				DirectoryInfo directory = new DirectoryInfo(folder);
 				FileInfo[] fileArray = directory.GetFiles("*.dvr-ms");
-				a += fileArray.Length;
+				fileCount += fileArray.Length;
 			}
 
-			dvrArray = new string[a, 4];
+			dvrArray = new string[fileCount, 4];
 
 			int index = 0;
 			foreach (string folder in watchedFolders)
@@ -94,7 +94,7 @@ namespace DVR2WMVFE
 				int i = 0;
 				DirectoryInfo directory = new DirectoryInfo(folder);
 				FileInfo[] fileArray = directory.GetFiles("*.dvr-ms");
-				for (; i<fileArray.Length && index<a; i++, index++)
+				for (; i<fileArray.Length && index<fileCount; i++, index++)
 				{
 					string file = folder + "\\" + fileArray[i].Name;
 					try

@@ -290,7 +290,7 @@ namespace DVR2WMVFE
 		/// Reads a string value from this program's key under HKLM. Returns null if the key or
 		/// value is missing or unreadable, and the failure is only logged.
 		/// </summary>
-		private static string Read(string dword)
+		private static string Read(string valueName)
 		{
 			string temp = null;
 			try
@@ -300,19 +300,19 @@ namespace DVR2WMVFE
 				{
 					// The cast throws for a value that is not a string, and the catch below turns
 					// that into null.
-					temp = (string)k.GetValue(dword);
+					temp = (string)k.GetValue(valueName);
 					k.Close();
 				}
 				else
 				{
 					Error.Logging.WriteTime();
-					Error.Logging.WriteLine("The registry value " + dword + " returned Null");
+					Error.Logging.WriteLine("The registry value " + valueName + " returned Null");
 				}
 			}
 			catch (Exception e)
 			{
 				Error.Logging.WriteTime();
-				Error.Logging.WriteLine("Error reading " + dword + " from the registry");
+				Error.Logging.WriteLine("Error reading " + valueName + " from the registry");
 				Error.Logging.WriteLine(e.Message);
 				Error.Logging.WriteLine(e.StackTrace);
 			}
@@ -323,17 +323,17 @@ namespace DVR2WMVFE
 		/// Write errors are logged, not thrown. A missing key makes k null, and the resulting
 		/// exception lands in the catch.
 		/// </summary>
-		private static void Write(string dword, string text)
+		private static void Write(string valueName, string text)
 		{
 			try
 			{
 				RegistryKey k = Registry.LocalMachine.OpenSubKey(@"SOFTWARE\DorraNex\DVRConvert", true);
-				k.SetValue(dword, text);
+				k.SetValue(valueName, text);
 			}
 			catch (Exception e)
 			{
 				Error.Logging.WriteTime();
-				Error.Logging.WriteLine("Error writing " + text + " to registry dword " + dword);
+				Error.Logging.WriteLine("Error writing " + text + " to registry dword " + valueName);
 				Error.Logging.WriteLine(e.Message);
 				Error.Logging.WriteLine(e.StackTrace);
 			}

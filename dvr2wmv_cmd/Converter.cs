@@ -28,53 +28,53 @@ namespace dvr2wmv_cmd
 			// exactly.
 			int numberDays = Int32.MaxValue;
 			string titleSearch = null;
-			ArgParse app = new ArgParse(args);
+			ArgParse options = new ArgParse(args);
 
 			// The two positional arguments are required, so fewer than two arguments prints usage
 			// and exits.
-			if(app[@"?"] != null || args.Length < 2)
+			if(options[@"?"] != null || args.Length < 2)
 			{
 				PrintUsage();
 				return;
 			}
-			if(app["profile"] != null)
+			if(options["profile"] != null)
 			{
-				profile = app["profile"];
+				profile = options["profile"];
 			}
-			if(app["priority"] !=null)
+			if(options["priority"] !=null)
 			{
-				SetPriority(app["priority"]);
+				SetPriority(options["priority"]);
 			}
-			if(app["delete"] != null)
+			if(options["delete"] != null)
 			{
 				delete = true;
 			}
-			if(app["modified"] != null)
+			if(options["modified"] != null)
 			{
 				// Int32.Parse throws on a non-numeric value, which ends the program unhandled.
-				numberDays = Int32.Parse(app["modified"]);
+				numberDays = Int32.Parse(options["modified"]);
 			}
-			if(app["reversetitle"] != null)
+			if(options["reversetitle"] != null)
 			{
 				reverseTitle = true;
 			}
-			if(app["title"] != null)
+			if(options["title"] != null)
 			{
-				titleSearch = app["title"];
+				titleSearch = options["title"];
 			}
-			if(app["OnlyEdited"] != null)
+			if(options["OnlyEdited"] != null)
 			{
 				onlyEdited = true;
 			}
-			if(app["twopass"] != null)
+			if(options["twopass"] != null)
 			{
 				forceTwoPass = true;
 			}
-			if(app["forcentsc"] != null)
+			if(options["forcentsc"] != null)
 			{
 				forceNTSC = true;
 			}
-			if(app["closedcaptions"] != null)
+			if(options["closedcaptions"] != null)
 			{
 				writeCC = true;
 			}
@@ -369,8 +369,8 @@ namespace dvr2wmv_cmd
 			ArrayList files = new ArrayList();
 			// One converter instance is reused to read metadata for each file by changing
 			// SourceFile.
-			CCDvr2WMVClass tempFile = new CCDvr2WMVClass();
-			tempFile.Initialize();
+			CCDvr2WMVClass dvrDetails = new CCDvr2WMVClass();
+			dvrDetails.Initialize();
 			foreach(FileInfo file in dir.GetFiles("*.dvr-ms"))
 			{
 				if(!onlyEdited && titleSearch == null)
@@ -379,25 +379,25 @@ namespace dvr2wmv_cmd
 				}
 				else if(onlyEdited && titleSearch != null)
 				{
-					tempFile.SourceFile = file.FullName;
+					dvrDetails.SourceFile = file.FullName;
 					// The title match and the marker test are case-insensitive and accept position 0.
-					if(tempFile.Title.ToLower().IndexOf(titleSearch.ToLower()) >= 0 && tempFile.SubTitleDescription.ToLower().IndexOf("dvredit") >= 0)
+					if(dvrDetails.Title.ToLower().IndexOf(titleSearch.ToLower()) >= 0 && dvrDetails.SubTitleDescription.ToLower().IndexOf("dvredit") >= 0)
 					{
 						files.Add(file);
 					}
 				}
 				else if(onlyEdited && titleSearch == null)
 				{
-					tempFile.SourceFile = file.FullName;
-					if(tempFile.SubTitleDescription.ToLower().IndexOf("dvredit") >= 0)
+					dvrDetails.SourceFile = file.FullName;
+					if(dvrDetails.SubTitleDescription.ToLower().IndexOf("dvredit") >= 0)
 					{
 						files.Add(file);
 					}
 				}
 				else
 				{
-					tempFile.SourceFile = file.FullName;
-					if(tempFile.Title.ToLower().IndexOf(titleSearch.ToLower()) >= 0)
+					dvrDetails.SourceFile = file.FullName;
+					if(dvrDetails.Title.ToLower().IndexOf(titleSearch.ToLower()) >= 0)
 					{
 						files.Add(file);
 					}
