@@ -14,8 +14,7 @@ namespace DVR2WMVFE
 		/// </summary>
 		public static string GetErrorString(System.Runtime.InteropServices.COMException e)
 		{
-			dvr2wmv.CCDvr2WMVClass m_dvr2wmvClass = new dvr2wmv.CCDvr2WMVClass();
-			return m_dvr2wmvClass.GetErrorString(e.ErrorCode);
+			return new dvr2wmv.CCDvr2WMVClass().GetErrorString(e.ErrorCode);
 		}
 
 		public class Logging

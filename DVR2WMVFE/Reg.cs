@@ -31,8 +31,7 @@ namespace DVR2WMVFE
 		{
 			get
 			{
-				string temp = Read("gdiLogEnabled");
-				if (temp == "true")
+				if (Read("gdiLogEnabled") == "true")
 				{return true;}
 				else
 				{return false;}
@@ -50,8 +49,7 @@ namespace DVR2WMVFE
 		{
 			get
 			{
-				string temp = Read("logEnabled");
-				if (temp == "true")
+				if (Read("logEnabled") == "true")
 				{return true;}
 				else
 				{return false;}
@@ -69,8 +67,7 @@ namespace DVR2WMVFE
 		{
 			get
 			{
-				string temp = Read("deleteFile");
-				if (temp == "true")
+				if (Read("deleteFile") == "true")
 				{return true;}
 				else
 				{return false;}
@@ -88,8 +85,7 @@ namespace DVR2WMVFE
 		{
 			get 
 			{
-				string temp = Read("twoPass");
-				if (temp == "true")
+				if (Read("twoPass") == "true")
 				{return true;}
 				else
 				{return false;}
@@ -107,8 +103,7 @@ namespace DVR2WMVFE
 		{
 			get
 			{
-				string temp = Read("compatibilityMode");
-				if (temp == "true")
+				if (Read("compatibilityMode") == "true")
 				{return true;}
 				else
 				{return false;}
@@ -126,8 +121,7 @@ namespace DVR2WMVFE
 		{
 			get 
 			{
-				string temp = Read("writeCC");
-				if (temp == "true")
+				if (Read("writeCC") == "true")
 				{return true;}
 				else
 				{return false;}
@@ -145,8 +139,7 @@ namespace DVR2WMVFE
 		{
 			get 
 			{
-				string temp = Read("writeTitleFileName");
-				if (temp == "true")
+				if (Read("writeTitleFileName") == "true")
 				{return true;}
 				else
 				{return false;}
@@ -164,8 +157,7 @@ namespace DVR2WMVFE
 		{
 			get 
 			{
-				string temp = Read("reverseTitle");
-				if (temp == "true")
+				if (Read("reverseTitle") == "true")
 				{return true;}
 				else
 				{return false;}

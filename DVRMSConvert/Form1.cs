@@ -745,10 +745,10 @@ namespace DVRMSConvert
 			{
 				// A path already in the list is skipped, which keeps duplicates out of both the
 				// list and the conversion queue.
-				if(!this.listBox1.Items.Contains(file.ToString()))
+				if(!this.listBox1.Items.Contains(file))
 				{
-					this.listBox1.Items.Add(file.ToString());
-					Conversion.FilesToConvert.Add(file.ToString());
+					this.listBox1.Items.Add(file);
+					Conversion.FilesToConvert.Add(file);
 				}
 			}
 			UnselectLBItems();
