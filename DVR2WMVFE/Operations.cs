@@ -15,7 +15,7 @@ namespace DVR2WMVFE
 		public static string ConvertToTime(long referenceTime)
 		{
 			// Truncates to whole seconds first, so every later division works on seconds.
-			referenceTime = (long)(referenceTime / 10000000.0);
+			referenceTime = referenceTime / TimeSpan.TicksPerSecond;
 			int hr = (int)(referenceTime/60/60);
 			int min = (int)((referenceTime/60) - (hr * 60));
 			// IEEERemainder rounds to the nearest quotient, so it can return a negative value, for

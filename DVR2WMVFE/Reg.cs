@@ -259,15 +259,15 @@ namespace DVR2WMVFE
 				Write("priority", value.ToString());
 				// The scale runs from 1 = Idle to 5 = High, and it changes the running process at
 				// once.
-				if (value == 1)
+				if (value == (int)ProcessPriority.Lowest)
 					Process.GetCurrentProcess().PriorityClass = ProcessPriorityClass.Idle;
-				else if (value == 2)
+				else if (value == (int)ProcessPriority.BelowNormal)
 					Process.GetCurrentProcess().PriorityClass = ProcessPriorityClass.BelowNormal;
-				else if (value == 3)
+				else if (value == (int)ProcessPriority.Normal)
 					Process.GetCurrentProcess().PriorityClass = ProcessPriorityClass.Normal;
-				else if (value == 4)
+				else if (value == (int)ProcessPriority.AboveNormal)
 					Process.GetCurrentProcess().PriorityClass = ProcessPriorityClass.AboveNormal;
-				else if (value == 5)
+				else if (value == (int)ProcessPriority.Highest)
 					Process.GetCurrentProcess().PriorityClass = ProcessPriorityClass.High;
 				else
 				{

@@ -907,16 +907,16 @@ namespace DVRMSConvert
 			// Conversion times are in 100-nanosecond ticks, so dividing by 10,000,000 gives
 			// seconds. For example, 36,000,000,000 ticks becomes a Maximum of 3600, one hour.
 			// Math.Abs keeps Maximum from going negative.
-			progressBar1.Maximum = Math.Abs((int)(Conversion.FileDuration / 10000000.0));
+			progressBar1.Maximum = Math.Abs((int)(Conversion.FileDuration / TimeSpan.TicksPerSecond));
 			progressBar1.Step = 1;
 			try
 			{
 			// The Value setter throws when the number falls outside Minimum..Maximum. The catch
 			// handles that case instead of letting it reach the timer.
-			progressBar1.Value = (int)(Conversion.CurrentPosition / 10000000.0);
+			progressBar1.Value = (int)(Conversion.CurrentPosition / TimeSpan.TicksPerSecond);
 			}
 			catch(Exception ){
-				if((int)(Conversion.CurrentPosition / 10000000.0) > progressBar1.Maximum)
+				if((int)(Conversion.CurrentPosition / TimeSpan.TicksPerSecond) > progressBar1.Maximum)
 				progressBar1.Value = progressBar1.Maximum;
 			}
 			// PerformStep adds Step (1) on top of the value just set, and never goes past Maximum.
@@ -938,7 +938,7 @@ namespace DVRMSConvert
 			elapsedSeconds++;
 			// The seconds count is turned back into ticks so ConvertToTime can be reused. For
 			// example, 90 s becomes 900,000,000 ticks.
-			elapsedTimeLabel.Text = Operations.ConvertToTime((long)(elapsedSeconds*10000000.0));
+			elapsedTimeLabel.Text = Operations.ConvertToTime(elapsedSeconds * TimeSpan.TicksPerSecond);
 		}
 		
 		private void DeleteListBoxItems()

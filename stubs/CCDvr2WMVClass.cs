@@ -116,7 +116,7 @@ namespace dvr2wmv
 				{
 					string val = line.Substring(line.IndexOf("=") + 1);
 					if (line.StartsWith("duration=") && val != "N/A")
-						duration = (long)(double.Parse(val, CultureInfo.InvariantCulture) * 10000000);
+						duration = (long)(double.Parse(val, CultureInfo.InvariantCulture) * TimeSpan.TicksPerSecond);
 					else if (line.StartsWith("TAG:title="))
 						title = val;
 					else if (line.StartsWith("TAG:WM/SubTitle="))
