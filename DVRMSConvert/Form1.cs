@@ -1344,14 +1344,14 @@ namespace DVRMSConvert
 		{
 			// The chooser opens without blocking, so the main window stays usable while it is
 			// open.
-			DVRConvert2002.VideoChooser s = new DVRConvert2002.VideoChooser();
-			s.Show();
+			DVRConvert2002.VideoChooser chooser = new DVRConvert2002.VideoChooser();
+			chooser.Show();
 		}
 
 		private void menuAudioDecoder_Click(object sender, System.EventArgs e)
 		{
-			DVRConvert2002.AudioChooser s = new DVRConvert2002.AudioChooser();
-			s.Show();
+			DVRConvert2002.AudioChooser chooser = new DVRConvert2002.AudioChooser();
+			chooser.Show();
 		}
 		#endregion			
 	}

@@ -11,7 +11,7 @@ using Xunit;
 namespace DVR2WMV.Tests
 {
 	/// <summary>
-	/// The window's jobs through Form1, the decoder choosers, Conversion's queue and Reg.
+	/// The window through Form1, the decoder choosers, Conversion's queue and Reg.
 	/// </summary>
 	public class WindowTests
 	{
